@@ -578,8 +578,7 @@ namespace WindowsFormsApp1
 
             arr[46] = this.Date_make;
 
-            // Unlike the tags, the password is not padded, so an odd last character is dropped:
-            // "ABC" writes only "AB" to register 48.
+            if ((Password.Length % 2) == 1) Password = Password + ('\0');
             for (int i = 0; i < (Password.Length) / 2; i++)
             {
                 arr[48 + i] = (ushort)((ushort)(Password[i * 2 + 1] << 8) + Password[i * 2]);
@@ -631,7 +630,7 @@ namespace WindowsFormsApp1
             factoryConcMASS = BitConverter.ToSingle(tempByte, 0);
 
             // The filter is stored in hundredths, so register value 150 means 1.5. The write below
-            // multiplies by 100 and truncates, so 0.999 is sent as 99.
+            // multiplies by 100 and rounds, so 0.29f, which is a little under 0.29, is sent as 29.
             factoryFilter = (float)(registers[31] / 100.0);
 
             LMP_params_1 = registers[32];
@@ -723,7 +722,7 @@ namespace WindowsFormsApp1
             data[29] = BitConverter.ToUInt16(cnv, 2);
             data[30] = BitConverter.ToUInt16(cnv, 0);
 
-            data[31] = (ushort)(factoryFilter * 100.0);
+            data[31] = (ushort)Math.Round(factoryFilter * 100.0);
 
             data[32] = _LMP1;
             data[33] = _LMP2;

@@ -60,5 +60,14 @@ namespace WindowsFormsApp1.Properties {
                 this["hart_address"] = value;
             }
         }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("False")]
+        public bool SERVICE_MODE {
+            get {
+                return ((bool)(this["SERVICE_MODE"]));
+            }
+        }
     }
 }
