@@ -556,22 +556,21 @@ namespace WindowsFormsApp1
             // pairs. This is written back to the ShortTag property, so the stored value keeps the
             // padding after a write.
             if ((ShortTag.Length % 2) == 1) ShortTag = ShortTag + ('\0');
-            // There is no length check. A short tag over 8 characters runs into the long tag
-            // registers from 14 on, and an over-long description can go past index 55 and throw
-            // IndexOutOfRangeException.
-            for (int i = 0; i < (ShortTag.Length) / 2; i++)
+            // Like the formula, each field is cut to its registers: 4 for the short tag, 16 for the
+            // long tag and the description, 2 for the password.
+            for (int i = 0; i < (ShortTag.Length) / 2 && i < 4; i++)
             {
                 // The second character of each pair goes to the high byte and the first to the low
                 // byte, which is the reverse of the read in the method above.
                 arr[10 + i] = (ushort)((ushort)(ShortTag[i * 2 + 1] << 8) + ShortTag[i * 2]);
             }
             if ((LongTag.Length % 2) == 1) LongTag = LongTag + ('\0');
-            for (int i = 0; i < (LongTag.Length) / 2; i++)
+            for (int i = 0; i < (LongTag.Length) / 2 && i < 16; i++)
             {
                 arr[14 + i] = (ushort)((ushort)(LongTag[i * 2 + 1] << 8) + LongTag[i * 2]);
             }
             if ((Description.Length % 2) == 1) Description = Description + ('\0');
-            for (int i = 0; i < (Description.Length) / 2; i++)
+            for (int i = 0; i < (Description.Length) / 2 && i < 16; i++)
             {
                 arr[30 + i] = (ushort)((ushort)(Description[i * 2 + 1] << 8) + Description[i * 2]);
             }
@@ -579,7 +578,7 @@ namespace WindowsFormsApp1
             arr[46] = this.Date_make;
 
             if ((Password.Length % 2) == 1) Password = Password + ('\0');
-            for (int i = 0; i < (Password.Length) / 2; i++)
+            for (int i = 0; i < (Password.Length) / 2 && i < 2; i++)
             {
                 arr[48 + i] = (ushort)((ushort)(Password[i * 2 + 1] << 8) + Password[i * 2]);
             }
