@@ -51,7 +51,7 @@ namespace WindowsFormsApp1
         {
             if (device != null && device.Connected)
             {
-                device.discoonect();
+                device.disconnect();
             }
             else
             {
@@ -102,7 +102,7 @@ namespace WindowsFormsApp1
 
         private void Form1_FormClosing(object sender, FormClosingEventArgs e)
         {
-            if (device != null && device.Connected) device.discoonect();
+            if (device != null && device.Connected) device.disconnect();
         }
     }
 }

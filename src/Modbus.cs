@@ -60,7 +60,7 @@ namespace WindowsFormsApp1
         }
 
         //функция 0x10
-        public bool WriteMulriRegisters(ushort address, ushort[] values)
+        public bool WriteMultiRegisters(ushort address, ushort[] values)
         {
             byte[] request = new byte[6 + values.Length * 2];
             request[0] = 0x10;

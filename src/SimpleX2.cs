@@ -115,7 +115,7 @@ namespace WindowsFormsApp1
             set { addressModbus = value; }
         }
         //8.	0x07	Options=0x00
-        private ushort Some_params = 0x00;
+        private ushort options = 0x00;
 
         //9-10.	0x08-0x09	WorkTime
         private UInt32 workTime = 0x00;
@@ -548,7 +548,7 @@ namespace WindowsFormsApp1
             arr[4] = this.softVersion;
             arr[5] = this.AddressHart;
             arr[6] = this.AddressModbus;
-            arr[7] = this.Some_params;
+            arr[7] = this.options;
             arr[8] = (ushort)(this.WorkTime >> 16);
             arr[9] = (ushort)(this.WorkTime);
 
@@ -760,7 +760,7 @@ namespace WindowsFormsApp1
         /// </summary>
         private ushort[] ConvertInfoUser(ushort[] indata, ushort _userADC0, short _userADCrange, ushort _userTypeLevel12,
             ushort _userLevel1, ushort _userLevel2, ushort _userGister, ushort _userDeadLevel,
-            ushort _userTimeWarming, ushort _userUnit, float __concCalibr, float _userMeasRange)
+            ushort _userTimeWarming, ushort _userUnit, float _concCalibr, float _userMeasRange)
         {
             ushort[] data = indata;
             userADC0 = _userADC0;
@@ -773,7 +773,7 @@ namespace WindowsFormsApp1
             userDeadLevel = _userDeadLevel;
             userTimeWarming = _userTimeWarming;
             userUnit = _userUnit;
-            factoryCalibrRange = __concCalibr;
+            factoryCalibrRange = _concCalibr;
             userMeasRange = _userMeasRange;
 
             data[0] = userADC0;
@@ -816,7 +816,7 @@ namespace WindowsFormsApp1
             measCurrent = registers[6];
         }
 
-        public void discoonect()
+        public void disconnect()
         {
             modbus.disconnect();
             connected = false;
@@ -852,7 +852,7 @@ namespace WindowsFormsApp1
         //записать заводские константы
         public void SetFactoryData(ushort _typeSensor, string _formulaGaza,
             ushort _factoryADC0, short _factoryADCrange, ushort _factoryTypeLevel12, ushort _factoryLevel1, ushort _factoryLevel2,
-            ushort _factoryGister, ushort _factoryDeadLevel, ushort _factoryUnitMeasrue, ushort _factoryUnit,
+            ushort _factoryGister, ushort _factoryDeadLevel, ushort _factoryUnitMeasure, ushort _factoryUnit,
             float _factoryConcVOL, float _factoryConcPPM, float _factoryConcMASS, ushort _factoryMolarMass, ushort _factoryDiscretVOL,
             float _factoryFilter, ushort _LMP1, ushort _LMP2)
         {
@@ -861,7 +861,7 @@ namespace WindowsFormsApp1
             // failed read gives null and the conversion then throws NullReferenceException.
             ushort[] buff = this.GetInfoFactory();
             ushort[] arr = ConvertInfoFactory(buff, _typeSensor, _formulaGaza, _factoryADC0, _factoryADCrange, _factoryTypeLevel12, _factoryLevel1, _factoryLevel2,
-                _factoryGister, _factoryDeadLevel, _factoryUnitMeasrue, _factoryUnit, _factoryConcVOL, _factoryConcPPM, _factoryConcMASS, _factoryMolarMass, _factoryDiscretVOL,
+                _factoryGister, _factoryDeadLevel, _factoryUnitMeasure, _factoryUnit, _factoryConcVOL, _factoryConcPPM, _factoryConcMASS, _factoryMolarMass, _factoryDiscretVOL,
                 _factoryFilter, _LMP1, _LMP2);
             this.SetCMD(SimpleX2.CMD_SERVICE);
             this.WriteMultiRegisters(0xC8, arr);
@@ -905,33 +905,33 @@ namespace WindowsFormsApp1
             this.modbus.WriteSingleRegister(69, cmd);
         }
 
-        public void WriteFloat(ushort addres, float value)
+        public void WriteFloat(ushort address, float value)
         {
             byte[] cnv = BitConverter.GetBytes(value);
             ushort[] buff = new ushort[2];
-            // The high word comes first, to match the device's float layout. addres takes the high
-            // word and addres+1 the low word.
+            // The high word comes first, to match the device's float layout. address takes the high
+            // word and address+1 the low word.
             buff[0] = BitConverter.ToUInt16(cnv, 2);
             buff[1] = BitConverter.ToUInt16(cnv, 0);
 
-            this.modbus.WriteMulriRegisters(addres, buff);
+            this.modbus.WriteMultiRegisters(address, buff);
         }
-        public void WriteSingleRegistr(ushort addres, ushort register)
+        public void WriteSingleRegister(ushort address, ushort register)
         {
-            this.modbus.WriteSingleRegister(addres, register);
+            this.modbus.WriteSingleRegister(address, register);
         }
-        public void WriteMultiRegisters(ushort addres, ushort[] registers)
+        public void WriteMultiRegisters(ushort address, ushort[] registers)
         {
-            this.modbus.WriteMulriRegisters(addres, registers);
+            this.modbus.WriteMultiRegisters(address, registers);
         }
-        public ushort[] ReadMultiRegisters(ushort addres, ushort length)
+        public ushort[] ReadMultiRegisters(ushort address, ushort length)
         {
-            ushort[] buff = this.modbus.ReadHolding(addres, length);
+            ushort[] buff = this.modbus.ReadHolding(address, length);
             return buff;
         }
-        public ushort ReadSingleRegister(ushort addres)
+        public ushort ReadSingleRegister(ushort address)
         {
-            ushort[] buff = this.modbus.ReadHolding(addres, (ushort)(1));
+            ushort[] buff = this.modbus.ReadHolding(address, (ushort)(1));
             // This throws if the read returns null or an empty array. Other readers check for
             // that.
             return buff[0];

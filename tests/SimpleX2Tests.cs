@@ -19,7 +19,7 @@ public class SimpleX2Tests : IDisposable
 
     public void Dispose()
     {
-        foreach (SimpleX2 device in connected) device.discoonect();
+        foreach (SimpleX2 device in connected) device.disconnect();
     }
 
     [Fact]
@@ -106,7 +106,7 @@ public class SimpleX2Tests : IDisposable
         Assert.Equal(5.0f, device.MeasResultDisplay);
         Assert.Equal(1.5f, device.MeasResult);
         Assert.Equal(12, device.MeasCurrent);
-        device.discoonect();
+        device.disconnect();
 
         Assert.False(Connect(2).GetInfoMeas());
     }
@@ -125,7 +125,7 @@ public class SimpleX2Tests : IDisposable
         SimpleX2 device = Connect();
         device.WriteFloat(100, 2.5f);
         Assert.Equal(new ushort[] { 0x4020, 0x0000 }, device.ReadMultiRegisters(100, 2));
-        device.WriteSingleRegistr(102, 7);
+        device.WriteSingleRegister(102, 7);
         Assert.Equal(7, device.ReadSingleRegister(102));
         device.WriteMultiRegisters(103, new ushort[] { 0xABCD, 9 });
         Assert.Equal(0xABCD, device.ReadSingleRegister(103));
