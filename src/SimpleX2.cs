@@ -77,14 +77,12 @@ namespace WindowsFormsApp1
         {
             get
             {
-                string s = "";
                 string str1 = System.Convert.ToString((hardVersion >> 8) & 0xFF);
                 string str2 = System.Convert.ToString((hardVersion & 0xFF));
                 // The minor byte is zero-padded to two digits, so 0x0105 shows as "1.05" and
                 // 0x010A as "1.10".
                 if (str2.Length < 2) str2 = "0" + str2;
-                s = str1 + "." + str2;
-                return s;
+                return str1 + "." + str2;
             }
         }
 
@@ -92,12 +90,10 @@ namespace WindowsFormsApp1
         {
             get
             {
-                string s = "";
                 string str1 = System.Convert.ToString((softVersion >> 8) & 0xFF);
                 string str2 = System.Convert.ToString((softVersion & 0xFF));
                 if (str2.Length < 2) str2 = "0" + str2;
-                s = str1 + "." + str2;
-                return s;
+                return str1 + "." + str2;
             }
         }
         //6.	0x05	AddressHart
@@ -562,17 +558,17 @@ namespace WindowsFormsApp1
             {
                 // The second character of each pair goes to the high byte and the first to the low
                 // byte, which is the reverse of the read in the method above.
-                arr[10 + i] = (ushort)((ushort)(ShortTag[i * 2 + 1] << 8) + ShortTag[i * 2]);
+                arr[10 + i] = (ushort)((ShortTag[i * 2 + 1] << 8) + ShortTag[i * 2]);
             }
             if ((LongTag.Length % 2) == 1) LongTag = LongTag + ('\0');
             for (int i = 0; i < (LongTag.Length) / 2 && i < 16; i++)
             {
-                arr[14 + i] = (ushort)((ushort)(LongTag[i * 2 + 1] << 8) + LongTag[i * 2]);
+                arr[14 + i] = (ushort)((LongTag[i * 2 + 1] << 8) + LongTag[i * 2]);
             }
             if ((Description.Length % 2) == 1) Description = Description + ('\0');
             for (int i = 0; i < (Description.Length) / 2 && i < 16; i++)
             {
-                arr[30 + i] = (ushort)((ushort)(Description[i * 2 + 1] << 8) + Description[i * 2]);
+                arr[30 + i] = (ushort)((Description[i * 2 + 1] << 8) + Description[i * 2]);
             }
 
             arr[46] = this.Date_make;
@@ -580,7 +576,7 @@ namespace WindowsFormsApp1
             if ((Password.Length % 2) == 1) Password = Password + ('\0');
             for (int i = 0; i < (Password.Length) / 2 && i < 2; i++)
             {
-                arr[48 + i] = (ushort)((ushort)(Password[i * 2 + 1] << 8) + Password[i * 2]);
+                arr[48 + i] = (ushort)((Password[i * 2 + 1] << 8) + Password[i * 2]);
             }
             return arr;
         }
@@ -638,11 +634,11 @@ namespace WindowsFormsApp1
         }
 
         /// <summary>
-        /// indata is the block read from the device, changed in place and returned. Registers this
+        /// data is the block read from the device, changed in place and returned. Registers this
         /// method does not set (4 to 7, 11, 13, 14, 20, 23, 24) are written back unchanged. It must
         /// not be null, which happens when GetInfoFactory fails.
         /// </summary>
-        private ushort[] ConvertInfoFactory(ushort[] indata, ushort _typeSensor, string _formulaGaza,
+        private ushort[] ConvertInfoFactory(ushort[] data, ushort _typeSensor, string _formulaGaza,
             ushort _factoryADC0, short _factoryADCrange, ushort _factoryTypeLevel12, ushort _factoryLevel1, ushort _factoryLevel2,
             ushort _factoryGister, ushort _factoryDeadLevel, ushort _factoryUnitMeasure, ushort _factoryUnit,
             float _factoryConcVOL, float _factoryConcPPM, float _factoryConcMASS, ushort _factoryMolarMass, ushort _factoryDiscretVOL, float _factoryFilter,
@@ -669,7 +665,6 @@ namespace WindowsFormsApp1
             factoryDiscretVOL = _factoryDiscretVOL;
             factoryFilter = _factoryFilter;
 
-            ushort[] data = indata;
             data[0] = typeSensor;
 
             // The formula is cut or padded to 6 characters, with '\0' filling unused slots, so
@@ -758,11 +753,10 @@ namespace WindowsFormsApp1
         /// Like the factory version, this edits the read block in place. Untouched registers (5, 8,
         /// 10, 12, 13) keep the values the device returned.
         /// </summary>
-        private ushort[] ConvertInfoUser(ushort[] indata, ushort _userADC0, short _userADCrange, ushort _userTypeLevel12,
+        private ushort[] ConvertInfoUser(ushort[] data, ushort _userADC0, short _userADCrange, ushort _userTypeLevel12,
             ushort _userLevel1, ushort _userLevel2, ushort _userGister, ushort _userDeadLevel,
             ushort _userTimeWarming, ushort _userUnit, float _concCalibr, float _userMeasRange)
         {
-            ushort[] data = indata;
             userADC0 = _userADC0;
             userADCrange = _userADCrange;
             userTypeLevel1 = (ushort)(_userTypeLevel12 & 0xFF);
@@ -846,7 +840,7 @@ namespace WindowsFormsApp1
         //прочиатать заводские константы
         public ushort[] GetInfoFactory()
         {
-            ushort[] buff = modbus.ReadHolding(0xC8, (ushort)(34));
+            ushort[] buff = modbus.ReadHolding(0xC8, 34);
             if (buff != null && buff.Length > 0) { ConvertInfoFactory(buff); return buff; } else return null;
         }
         //записать заводские константы
@@ -871,7 +865,7 @@ namespace WindowsFormsApp1
         //прочиатать пользовательские константы
         public ushort[] GetInfoUser()
         {
-            ushort[] buff = modbus.ReadHolding(0x38, (ushort)(18));
+            ushort[] buff = modbus.ReadHolding(0x38, 18);
             if (buff != null && buff.Length > 0) { ConvertInfoUser(buff); return buff; } else return null;
         }
         //записать пользовательские константы
@@ -926,12 +920,11 @@ namespace WindowsFormsApp1
         }
         public ushort[] ReadMultiRegisters(ushort address, ushort length)
         {
-            ushort[] buff = this.modbus.ReadHolding(address, length);
-            return buff;
+            return this.modbus.ReadHolding(address, length);
         }
         public ushort ReadSingleRegister(ushort address)
         {
-            ushort[] buff = this.modbus.ReadHolding(address, (ushort)(1));
+            ushort[] buff = this.modbus.ReadHolding(address, 1);
             // This throws if the read returns null or an empty array. Other readers check for
             // that.
             return buff[0];
